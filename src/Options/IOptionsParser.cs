@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zenranix.Common;
 using Zenranix.MxUtil.Attribute;
-using NDesk.Options;
+using Mono.Options;
 
 namespace Zenranix.MxUtil.Options
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenranix.Common;
 using Zenranix.MxUtil.Attribute;
-using NDesk.Options;
+using Mono.Options;
 using Zenranix.Modeler.Utility;
 
 namespace Zenranix.MxUtil.Options
