@@ -56,7 +56,7 @@ namespace Zenranix.Modeler.Storage
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
+	[AttributeUsage(AttributeTargets.Class)]
 	public class ModelTypeAttribute : Attribute
 	{
 		public ModelTypeAttribute(String @namespace, String name)
@@ -138,7 +138,7 @@ namespace Zenranix.Modeler.Storage.Caches
 		/// </summary>
 		public Boolean HasType(Type type)
 		{
-			return cachedTypes.ContainsKey(type) || (type.IsInterface && cachedTypes.Keys.Any(t => t.IsClass && type.IsAssignableFrom(t)));
+			return cachedTypes.ContainsKey(type) || (type.IsInterface && cachedTypes.Keys.Any(type.IsAssignableFrom));
 		}
 
 		public CachedType GetCachedType(Type type)
