@@ -123,8 +123,9 @@ namespace Zenranix.Modeler.Storage.Caches
 		public TypeCache(IEnumerable<Type> types, IDictionary<Type, ConversionType> conversions)
 		{
 			cachedTypes = types
-				.Where(t => t.GetCustomAttribute<ModelTypeAttribute>(false) != null)
-				.ToDictionary(t => t, t => new CachedType(t, t.GetCustomAttribute<ModelTypeAttribute>(false)));
+				.Select(t => new CachedType(t, t.GetCustomAttribute<ModelTypeAttribute>(false)))
+				.Where(ct => ct.Attribute != null)
+				.ToDictionary(ct => ct.Type);
 			this.conversions = conversions;
 		}
 
@@ -176,8 +177,8 @@ namespace Zenranix.Modeler.Storage.Caches
 		{
 			var flags = BindingFlags.Public | BindingFlags.Instance | (deep ? 0 : BindingFlags.DeclaredOnly);
 			return Type.GetProperties(flags)
-				.Where(p => p.GetCustomAttribute<StoredPropertyAttribute>() != null)
-				.Select(p => new CachedProperty(p));
+				.Select(p => new CachedProperty(p))
+				.Where(p => p.Attribute != null);
 		}
 	}
 
