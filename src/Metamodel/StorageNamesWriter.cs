@@ -28,7 +28,6 @@ namespace Zenranix.MxUtil.Metamodel
 
 		public void WriteStorageNamesFile(String storageNamesFilePath)
 		{
-			var names = new List<String>();
 			// Persistent gets no suffix; a retention missing from this map throws
 			// KeyNotFoundException while writing.
 			var retentionTypeToString = new Dictionary<RetentionType, String>
@@ -42,7 +41,7 @@ namespace Zenranix.MxUtil.Metamodel
 				// Remove non-instantiatable model classes
 				.Where(ct => !ct.Type.IsAbstract && !ct.Type.Name.StartsWith("Old"));
 
-			IEnumerable<String> unSortedNames = cachedTypes.SelectMany(ct =>
+			IEnumerable<String> unsortedNames = cachedTypes.SelectMany(ct =>
 			{
 				var qualifiedName = ct.Attribute.Namespace + "." + ct.Attribute.Name;
 				var resultNames = new List<String>() { qualifiedName };
@@ -53,12 +52,10 @@ namespace Zenranix.MxUtil.Metamodel
 					$"{qualifiedName}.{p.Attribute.Name}: {GetStorageType(p)}{retentionTypeToString[p.Attribute.Retention]}"));
 				return resultNames;
 			});
-			
-			names.AddRange(unSortedNames);
 
 			// Ordinal sort makes output independent of culture, so a type line sorts before its
 			// "Type.Prop" lines.
-			var sortedNames = names.OrderBy(n => n, StringComparer.Ordinal);
+			var sortedNames = unsortedNames.OrderBy(n => n, StringComparer.Ordinal);
 
 			// Each line ends in "\n" regardless of platform; an empty type list writes an empty
 			// file.
