@@ -10,10 +10,10 @@ namespace Zenranix.MxUtil.Attribute
 	[AttributeUsage(AttributeTargets.All)]
 	public class CommandDescriptionAttribute : DescriptionAttribute
 	{
-		public CommandDescriptionAttribute(String command, String targetfile) : base()
+		public CommandDescriptionAttribute(String command, String targetFile)
 		{
 			Command = command;
-			TargetFile = targetfile;
+			TargetFile = targetFile;
 		}
 
 		public String Command { get; private set; }
