@@ -26,10 +26,10 @@ namespace Zenranix.MxUtil
 
 		public int Run(IEnumerable<String> commandLineArguments)
 		{
-		  // Banner and warning print before parsing, so they appear even on help or error output.
-		  Console.WriteLine("MxUtil v" + modelerVersionProvider.GetVersionWithBuildNumber());
-		  Console.WriteLine("WARNING: Note that this tool is not officially supported. You can use it at your own risk.");
-		  Console.WriteLine();
+			// Banner and warning print before parsing, so they appear even on help or error output.
+			Console.WriteLine("MxUtil v" + modelerVersionProvider.GetVersionWithBuildNumber());
+			Console.WriteLine("WARNING: Note that this tool is not officially supported. You can use it at your own risk.");
+			Console.WriteLine();
 
 			int errorCode = optionsParser.ParseCommandLineArguments(commandLineArguments);
 			// A nonzero code means usage was already printed; help also ends here, returning 0

@@ -41,7 +41,7 @@ namespace Zenranix.MxUtil.Options
 				// Only the inner OptionException message is shown, followed by command usage.
 				if (x.InnerException != null)
 				{
-				    Console.WriteLine(x.InnerException.Message);
+					Console.WriteLine(x.InnerException.Message);
 				}
 
 				Usage();
@@ -100,7 +100,7 @@ namespace Zenranix.MxUtil.Options
 		private OptionSet CreateOptions()
 		{
 			OptionSet result = new OptionSet();
-			// Sets ShowHelp for -h or --help; NDesk passes null when the flag is negated.
+			// Sets ShowHelp for -h or --help; Mono.Options passes null when the flag is negated.
 			result.Add("h|help", "display this help and exit", v => ShowHelp = v != null);
 			return result;
 		}
