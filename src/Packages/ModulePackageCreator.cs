@@ -52,12 +52,12 @@ namespace Zenranix.MxUtil.Packages
         /// </summary>
         public bool Create(IModule module, string packageFilePath, ModulePackageOptions packageOptions)
         {
-            var fileTuples = DependencyUtil.GetDependencyCandidates(module);
+            var dependencyFiles = DependencyUtil.GetDependencyCandidates(module);
             // With FilterRequiredLibs off, every candidate file is kept, including every file
             // under userlib.
-            var candidateTuples = packageOptions.FilterRequiredLibs ? FilterOnRequiredLibs(packageOptions, fileTuples) : fileTuples;
-            var effectiveFileTuples = packageOptions.FileExclusionFilter == null ? candidateTuples : FilterFiles(packageOptions, candidateTuples);
-            return this.Export(module, effectiveFileTuples, packageFilePath);
+            var candidateFiles = packageOptions.FilterRequiredLibs ? FilterOnRequiredLibs(packageOptions, dependencyFiles) : dependencyFiles;
+            var effectiveFiles = packageOptions.FileExclusionFilter == null ? candidateFiles : FilterFiles(packageOptions, candidateFiles);
+            return this.Export(module, effectiveFiles, packageFilePath);
         }
 
         /// <summary>
@@ -73,10 +73,10 @@ namespace Zenranix.MxUtil.Packages
             // Materialised because the list is enumerated several times, and Contains is used
             // against it.
             var filesList = files.ToList();
-            var requiredLibs = filesList.Where(f => ModulePackageCreator.TopFolder(f).ToLower() == "userlib" && f.ToLower().EndsWith(requiredLibMarker)).ToList();
+            var requiredLibs = filesList.Where(f => TopFolder(f).ToLower() == "userlib" && f.ToLower().EndsWith(requiredLibMarker)).ToList();
             // A marker whose named file is not among the candidates adds only the marker itself.
             var requiredLibsFiles = requiredLibs.Select(f => f.Substring(0, f.Length - requiredLibMarker.Length)).Where(f => filesList.Contains(f));
-            return filesList.Where(f => ModulePackageCreator.TopFolder(f).ToLower() != "userlib").Concat(requiredLibsFiles).Concat(requiredLibs);
+            return filesList.Where(f => TopFolder(f).ToLower() != "userlib").Concat(requiredLibsFiles).Concat(requiredLibs);
         }
 
         private static IEnumerable<string> FilterFiles(ModulePackageOptions packageOptions, IEnumerable<string> files)
